@@ -4,8 +4,6 @@ using System.Text;
 using System.IO.Ports;
 using System.Windows.Forms;
 using System.Timers;
-using DevComponents.DotNetBar;
-using DevComponents.Editors;
 using System.Threading;
 
 namespace CPS_NoneDisplay.Data
