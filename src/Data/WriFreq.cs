@@ -367,13 +367,13 @@ namespace CPS_NoneDisplay.Data
                     if (opDir == WRIFREQ_DIR.DIR_READ)
                     {
                         state = STATE.STATE_READ1;
-                        if (readInfo1()) return RESULT_STATE.SUCCESS;
+                        if (readInfo()) return RESULT_STATE.SUCCESS;
                         return RESULT_STATE.FAIL;
                     }
                     else
                     {
                         state = STATE.STATE_WRITE1;
-                        if (writeInfo1()) return RESULT_STATE.SUCCESS;
+                        if (writeInfo()) return RESULT_STATE.SUCCESS;
                         return RESULT_STATE.FAIL;
                     }
                 }
@@ -2136,8 +2136,8 @@ namespace CPS_NoneDisplay.Data
             bufForData.dataSysInfor.Tail = data[pos + no] & 0x07;
             bufForData.dataSysInfor.Voice = (data[pos + no] & 0x60) >> 5;
             bufForData.dataSysInfor.Beep = (data[pos + no] & 0x80) >> 7;
-            bufForData.dataSysInfor.Jmp = (data[pos + no++] & 0x03);
-            no = 24;
+            bufForData.dataSysInfor.Jmp = (data[pos + ++no] & 0x03);
+            no = 26;
             /* 扫描方式 首信道 */
             bufForData.dataSysInfor.Scanmode = data[pos + no++];
             bufForData.dataSysInfor.PriorCh = data[pos + no++];
