@@ -668,6 +668,7 @@ namespace CPS_NoneDisplay.Data
                         case STATE.STATE_HANDSHAKE2:
 
                             /* 等待返回握手信息 */
+                            lock (sp)
                             if (sp.IsOpen && sp.BytesToRead > 0)
                             {
                                 sp.Read(buf, 0, 1);
@@ -2853,7 +2854,9 @@ namespace CPS_NoneDisplay.Data
                     if (state == STATE.STATE_HANDSHAKE2
                         || state == STATE.STATE_UPBAUD_RECEPTION)
                     {
-                        CloseComPort();
+                        // The handshake wait reads the port under the same lock, so the close cannot
+                        // fall between its IsOpen check and its read.
+                        lock (sp) CloseComPort();
                         /* 尝试下一个串口 */
                         pIdx++;
                         if (pIdx < pName.Length)
