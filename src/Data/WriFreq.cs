@@ -2873,6 +2873,12 @@ namespace CPS_NoneDisplay.Data
                                 // handshake again on the newly opened port.
                                 state = STATE.STATE_HANDSHAKE1;
                             }
+                            else
+                            {
+                                // A port that cannot be opened is passed over on the next tick.
+                                timesForRetry = 1;
+                                flagRetry = false;
+                            }
                         }
                         else
                         {
