@@ -3133,13 +3133,15 @@ namespace CPS_NoneDisplay.Data
                 bufdata[dataIndex] |= (byte)(appData.dataChannelInfor[i].Test_Code_Type << 2);
                 bufdata[dataIndex] |= (byte)(appData.dataChannelInfor[i].Detected_Code << 1);
                 bufdata[dataIndex++] |= (byte)(appData.dataChannelInfor[i].JmpFreq);
+                // Byte 13: Cepstrum bit 7, EscapeNet bit 6. Byte 14: Compand bit 7, Scram bit 6,
+                // AutoCall and Special_Code in the low bits.
                 bufdata[dataIndex] = 0x00;
                 bufdata[dataIndex] |= (byte)(appData.dataChannelInfor[i].Cepstrum << 7);
-                bufdata[dataIndex] |= (byte)(appData.dataChannelInfor[i].EscapeNet << 6);
-                dat2[13] |= (byte)(appData.dataChannelInfor[numOfChannel].Compand << 7);
-                dat2[13] |= (byte)(appData.dataChannelInfor[numOfChannel].Scram << 6);
-                dat2[13] |= (byte)appData.dataChannelInfor[numOfChannel].AutoCall;
+                bufdata[dataIndex++] |= (byte)(appData.dataChannelInfor[i].EscapeNet << 6);
                 bufdata[dataIndex] = 0x00;
+                bufdata[dataIndex] |= (byte)(appData.dataChannelInfor[i].Compand << 7);
+                bufdata[dataIndex] |= (byte)(appData.dataChannelInfor[i].Scram << 6);
+                bufdata[dataIndex] |= (byte)appData.dataChannelInfor[i].AutoCall;
                 bufdata[dataIndex] |= (byte)appData.dataChannelInfor[i].Special_Code;
             }
 
