@@ -1357,11 +1357,12 @@ namespace CPS_NoneDisplay.Data
                                         // the data, the data, then the checksum.
                                         Array.Copy(bufForReceiveData, dataIdx, large_datalen, eepAddr, stepsAddr);
                                         eepAddr += stepsAddr;
-                                        // Reads 128-byte blocks at 0, 128, 512 and 640, then one
-                                        // 32-byte block at 960. 960 + 32 = 992 ends the loop after
-                                        // five reads. Addresses 0x100-0x1FF and 0x300-0x3BF are
-                                        // never requested.
-                                        if (eepAddr < 992)
+                                        // Reads 128-byte blocks at 0, 128, 512 and 640, then
+                                        // 32-byte blocks at 960 and 992, where explainRadioInfo
+                                        // finds the serial number and embedded information. 992 +
+                                        // 32 = 1024 ends the loop after six reads. Addresses
+                                        // 0x100-0x1FF and 0x300-0x3BF are never requested.
+                                        if (eepAddr < 1024)
                                         {
                                             if (eepAddr == 256)/* M858 */
                                             {
@@ -1371,7 +1372,7 @@ namespace CPS_NoneDisplay.Data
                                             {
                                                 eepAddr = 960;
                                                 // The block at 0x3C0 is 32 bytes long, so the last
-                                                // request asks for 32 bytes instead of 128.
+                                                // requests ask for 32 bytes instead of 128.
                                                 stepsAddr = 32;
                                             }
                                             read_cmd[4] = (byte)(eepAddr >> 8);
