@@ -2095,7 +2095,7 @@ namespace CPS_NoneDisplay.Data
 
         /// <summary>
         /// Decodes the system block at 0x200 of the image. The password takes up to 6 bytes and
-        /// stops at the first 0xFF.
+        /// stops at the first 0xFF or at the zero bytes that loadProgramPwd pads it with.
         /// </summary>
         private void explainSetData(byte[] data)
         {
@@ -2109,7 +2109,7 @@ namespace CPS_NoneDisplay.Data
             System.Text.ASCIIEncoding buf = new System.Text.ASCIIEncoding();
             for (j = 0; j < 6; j++)
             {
-                if (data[pos + j] == 0xFF) break;
+                if (data[pos + j] == 0xFF || data[pos + j] == 0) break;
                 bytepasswd[j] = data[pos + j];
             }
             if (j > 0)
