@@ -3004,15 +3004,15 @@ namespace CPS_NoneDisplay.Data
         private byte[] caculateFreqForTx(string freq)
         {
             // The inverse of caculateFreq: MHz text becomes Hz, big-endian. "150.5" becomes
-            // 150500000, which is 0x08 0xF8 0x72 0xA0. double.Parse uses the current culture's
-            // decimal separator. Text that does not parse, including "", gives FF FF FF FF, which
-            // reads back as an empty channel.
+            // 150500000, which is 0x08 0xF8 0x72 0xA0; "256.02" is rounded to 256020000.
+            // double.Parse uses the current culture's decimal separator. Text that does not parse,
+            // including "", gives FF FF FF FF, which reads back as an empty channel.
             byte[] ret = new byte[4];
             uint val = 0;
             try
             {
                 double frequency = double.Parse(freq);
-                val = (uint)(frequency * 1000000);//得到一个频率值
+                val = (uint)Math.Round(frequency * 1000000);//得到一个频率值
                 ret[0] = (byte)(val >> 24);
                 ret[1] = (byte)(val >> 16);
                 ret[2] = (byte)(val >> 8);
