@@ -394,7 +394,6 @@ namespace CPS_NoneDisplay.Data
         public RESULT_STATE DoIt()
         {
 			RESULT_STATE result = RESULT_STATE.SUCCESS;
-            ProtocolResult protocolresult = ProtocolResult.SUCCESS;
             radioinfo1 = 2;
             flagTransmitting = true;
             //严对机器将va数据转换成hex数据
@@ -436,8 +435,6 @@ namespace CPS_NoneDisplay.Data
             pIdx = 0;          /* 串口下标 */
             flagReadProtocol = false;
             state = STATE.STATE_UPBAUD_SEND;
-
-            RESULT_STATE result = RESULT_STATE.FAIL; //默认0失败
 
             while (flagTransmitting)
             {
@@ -706,10 +703,6 @@ namespace CPS_NoneDisplay.Data
                         case STATE.STATE_HANDSHAKE3:
                             wF1 = new WriFreq1(sP, dataApp.dataRadioInfo, WRIFREQ_DIR.DIR_READ);
                             int f = 0;/* 是否需要M830-Z1 */
-                            int modelOrVersion = 2; /* 判断从M750那边传来的是机型还是版本号 */
-                            System.Text.ASCIIEncoding bncs = new System.Text.ASCIIEncoding();
-
-                            modelOrVersion = 0;
 
                             // The model text in the reply starts at COM_Buffer[3]. The first model
                             // string is compared first; only after its first mismatch is the
@@ -817,7 +810,6 @@ namespace CPS_NoneDisplay.Data
                             times = 1;
                             System.Text.ASCIIEncoding bncs1 = new System.Text.ASCIIEncoding();
                             byte[] version = new byte[6];
-                            bool IsUpdata = true;
                             // Five version bytes are taken from COM_Buffer starting at
                             // newVersionIdx (11). The sixth byte of version stays 0, which stops
                             // explainRadioVersion.
@@ -960,16 +952,8 @@ namespace CPS_NoneDisplay.Data
         {
             byte[] data1 = new byte[8];     /* 十个八位数据包数据与字符混合包一 */
             byte[] data2 = new byte[8];     /* 十个八位数据包数据与字符混合包二 */
-            byte[] data3 = new byte[8];     /* 十个八位数据包数据与字符混合包三 */
-            byte[] data4 = new byte[8];     /* 十个八位数据包数据与字符混合包四 */
-            byte[] data5 = new byte[16];    /* 加解密控制字包 */
-            byte[] data6 = new byte[16];    /* 频率加密包 */
-            byte[] data7 = new byte[16];    /* 接收声码 */
-            byte[] data8 = new byte[16];    /* 发射声码 */
-            byte[] data9 = new byte[50];    /* 测控系列读频时用 */
             byte[] data10 = new byte[192];
             int codeIdx = 0;
-            int res_readTimes = 0; /* 保留的读取次数 */
             byte[] buf = new byte[1];
             state = STATE.STATE_READ1;
             while (flagTransmitting)
@@ -1251,19 +1235,7 @@ namespace CPS_NoneDisplay.Data
         }
         private bool newReadInfo()
         {
-            byte[] data1 = new byte[8];     /* 十个八位数据包数据与字符混合包一 */
-            byte[] data2 = new byte[8];     /* 十个八位数据包数据与字符混合包二 */
-            byte[] data3 = new byte[8];     /* 十个八位数据包数据与字符混合包三 */
-            byte[] data4 = new byte[8];     /* 十个八位数据包数据与字符混合包四 */
-            byte[] data5 = new byte[16];    /* 加解密控制字包 */
-            byte[] data6 = new byte[16];    /* 频率加密包 */
-            byte[] data7 = new byte[16];    /* 接收声码 */
-            byte[] data8 = new byte[16];    /* 发射声码 */
-            byte[] data9 = new byte[50];    /* 测控系列读频时用 */
-            byte[] data11 = new byte[192];
             byte[] large_datalen = new byte[1024];
-            int res_readTimes = 0;          /* 保留的读取次数 */
-            int Readsteps = 0; /* 每一步读取的字节数*/
             ushort stepsAddr = 128; /* 每一步读取的字节数*/
             while (flagTransmitting)
             {
@@ -1795,7 +1767,6 @@ namespace CPS_NoneDisplay.Data
             // Writes the image that convertChnelData prepared in bufdata: 128-byte packets at 0,
             // 128, 512 and 640, then 32 bytes at 960. Each packet waits for an ACK with a valid
             // checksum before the next is sent, and after 960 the finish command follows.
-            int codeIdx = 0;
             byte[] bufcode = new byte[192];
             loadDetectcode(appData.dataSysInfor, bufcode);
             byte stepsAddr = 128; /* 每一步写入的字节数*/
@@ -2664,7 +2635,6 @@ namespace CPS_NoneDisplay.Data
             byte d12 = dat[4];
             byte d13 = dat[5];
             byte d14 = dat[6];
-            byte d15 = dat[7];
             if (getTypeOfSubaudio(rx_dat[1]) == SUBAUDIO_TYPE.CTCSS)
             {
                 bufForData.dataChannelInfor[no_ch].RxCtsDcs = caculateCTCSS(rx_dat);
@@ -3237,8 +3207,6 @@ namespace CPS_NoneDisplay.Data
         private void loadSystemData3(byte[] buffer, DataSystemInfo data)
         {
             int i;
-            int jj;
-            jj = 0;
             for (i = 0; i < dat1.Length; i++)
             {
                 buffer[i] = dat1[i];
