@@ -808,7 +808,6 @@ namespace CPS_NoneDisplay.Data
                             Thread.Sleep(100);
                             sppd = false;
                             times = 1;
-                            System.Text.ASCIIEncoding bncs1 = new System.Text.ASCIIEncoding();
                             byte[] version = new byte[6];
                             // Five version bytes are taken from COM_Buffer starting at
                             // newVersionIdx (11). The sixth byte of version stays 0, which stops
@@ -843,7 +842,7 @@ namespace CPS_NoneDisplay.Data
                                 // zero-padded to six bytes. A password longer than six bytes runs
                                 // past the 10-byte command, and the exception makes DoIt return
                                 // ILLEGAL_DATA.
-                                byte[] bufPassword = bncs1.GetBytes(FormSystemInfo.systemInfoDat.OptPwd);
+                                byte[] bufPassword = Encoding.ASCII.GetBytes(FormSystemInfo.systemInfoDat.OptPwd);
                                 if (opDir == WRIFREQ_DIR.DIR_READ)
                                 {
                                     /* 频段读取 */
@@ -2077,14 +2076,13 @@ namespace CPS_NoneDisplay.Data
             string passwd = "";
 
             byte[] bytepasswd = new byte[6];
-            System.Text.ASCIIEncoding buf = new System.Text.ASCIIEncoding();
             for (j = 0; j < 6; j++)
             {
                 if (data[pos + j] == 0xFF || data[pos + j] == 0) break;
                 bytepasswd[j] = data[pos + j];
             }
             if (j > 0)
-                passwd = buf.GetString(bytepasswd, 0, j);
+                passwd = Encoding.ASCII.GetString(bytepasswd, 0, j);
             else
                 passwd = "";
 
@@ -2148,7 +2146,6 @@ namespace CPS_NoneDisplay.Data
             string str = "";
 
             byte[] str1 = new byte[16];
-            System.Text.ASCIIEncoding buf = new System.Text.ASCIIEncoding();
             for (no = 0; no < (16); no++)
             {
                 if ((data1[pos + no] < 32) || (data1[pos + no] > 126))
@@ -2157,7 +2154,7 @@ namespace CPS_NoneDisplay.Data
                 str1[no] = data1[pos + no];
             }
             if (no > 0)
-                str = buf.GetString(str1, 0, no);
+                str = Encoding.ASCII.GetString(str1, 0, no);
             else
                 str = "";
             bufForData.dataRadioInfo.SerialNumber = str;
@@ -2171,7 +2168,7 @@ namespace CPS_NoneDisplay.Data
                 str1[no] = data1[pos + no];
             }
             if (no > 0)
-                str = buf.GetString(str1, 0, no);
+                str = Encoding.ASCII.GetString(str1, 0, no);
             else
                 str = "";
             bufForData.dataRadioInfo.Embeddedinformation = str;
@@ -2305,7 +2302,6 @@ namespace CPS_NoneDisplay.Data
             int j;
             string str = "";
             byte[] buf = new byte[16];
-            System.Text.ASCIIEncoding bts = new System.Text.ASCIIEncoding();
 
             for (j = 0; j < 8; j++)             // 16-8
             {
@@ -2324,7 +2320,7 @@ namespace CPS_NoneDisplay.Data
                 buf[j] = data2[j - 8];
             }
             if (j > 0)
-                str = bts.GetString(buf, 0, j);
+                str = Encoding.ASCII.GetString(buf, 0, j);
             else
                 str = "";
             
@@ -2338,7 +2334,6 @@ namespace CPS_NoneDisplay.Data
             int j;
             string str = "";
             byte[] buf = new byte[16];
-            System.Text.ASCIIEncoding bts = new System.Text.ASCIIEncoding();
 
             for (j = 0; j < (6); j++)
             {
@@ -2350,7 +2345,7 @@ namespace CPS_NoneDisplay.Data
                 buf[j] = data[j];
             }
             if (j > 0)
-                str = bts.GetString(buf, 0, j);
+                str = Encoding.ASCII.GetString(buf, 0, j);
             else
                 str = "";
 
@@ -2375,7 +2370,6 @@ namespace CPS_NoneDisplay.Data
             string str = "";
 
             byte[] buf = new byte[16];
-            System.Text.ASCIIEncoding bts = new System.Text.ASCIIEncoding();
 
             for (j = 0; j < 8; j++)             // 16-8
             {
@@ -2390,7 +2384,7 @@ namespace CPS_NoneDisplay.Data
                 buf[j] = data2[j - 8];
             }
             if (j > 0)
-                str = bts.GetString(buf, 0, j);
+                str = Encoding.ASCII.GetString(buf, 0, j);
             else
                 str = "";
 
@@ -2405,7 +2399,6 @@ namespace CPS_NoneDisplay.Data
             // zeros, which come out as NUL characters.
             string str = "";
             byte[] buf = new byte[16];
-            System.Text.ASCIIEncoding bts = new System.Text.ASCIIEncoding();
 
             for (j = 0; j < (16); j++)
             {
@@ -2416,7 +2409,7 @@ namespace CPS_NoneDisplay.Data
                 }
                 buf[j] = data1[j];
             }
-            str = bts.GetString(buf, 0, 16);
+            str = Encoding.ASCII.GetString(buf, 0, 16);
             return str;
         }
 
@@ -2434,8 +2427,6 @@ namespace CPS_NoneDisplay.Data
             string str = "";
             byte[] buf = new byte[8];
 
-            System.Text.ASCIIEncoding bts = new System.Text.ASCIIEncoding();
-
             for (j = 0; j < 8; j++)
             {
                 if ((data1[j] < 32) || (data1[j] > 126))
@@ -2445,7 +2436,7 @@ namespace CPS_NoneDisplay.Data
                 }
                 buf[j] = data1[j];
             }
-            str = bts.GetString(buf, 0, 8);
+            str = Encoding.ASCII.GetString(buf, 0, 8);
             return str;
         }
 
@@ -2745,7 +2736,6 @@ namespace CPS_NoneDisplay.Data
             int i;
             string passwd = "";
             byte[] pwd = new byte[6];
-            System.Text.ASCIIEncoding bts = new System.Text.ASCIIEncoding();
             for (i = 0; i < (6); i++)
             {
                 if ((data[i] < 32) || (data[i] > 126))
@@ -2754,7 +2744,7 @@ namespace CPS_NoneDisplay.Data
             }
 
             if (i > 0)
-                passwd = bts.GetString(pwd, 0, i);
+                passwd = Encoding.ASCII.GetString(pwd, 0, i);
             else
                 passwd = "";
 
@@ -3249,7 +3239,6 @@ namespace CPS_NoneDisplay.Data
         #region
         private void loadProgramPwd(byte[] buffer, DataSystemInfo data)
         {
-            System.Text.ASCIIEncoding bnc = new System.Text.ASCIIEncoding();
             byte[] buf;
 
             // The six password bytes (7..12) are cleared to 0 and then overwritten with the ASCII
@@ -3259,7 +3248,7 @@ namespace CPS_NoneDisplay.Data
             {
                 buffer[i] = dat1[i];
             }
-            buf = bnc.GetBytes(data.ProgramPwd);
+            buf = Encoding.ASCII.GetBytes(data.ProgramPwd);
             buffer[7] = 0;
             buffer[8] = 0;
             buffer[9] = 0;
@@ -3284,13 +3273,12 @@ namespace CPS_NoneDisplay.Data
             // Formats the current local time as the 16 characters "yyyy-MM-dd HH:mm" and splits
             // them 8 + 8 into lastsettime1 and lastsettime2. dataIndex 0x228 or 0x230 selects
             // which half is also copied into bufdata.
-            System.Text.ASCIIEncoding bnc = new System.Text.ASCIIEncoding();
             string time1 = "";
             byte[] buf1 = new byte[8];
             byte[] buf2 = new byte[8];
 
             time1 = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm");
-            byte[] buf = bnc.GetBytes(time1);
+            byte[] buf = Encoding.ASCII.GetBytes(time1);
             for (int i = 0; i < 8; i++)
             {
                 buf1[i] = buf[i];
@@ -3376,8 +3364,7 @@ namespace CPS_NoneDisplay.Data
             buf[0] = (byte)(str.Length);
             /* 字符(ASCII)转换成HEX */
 
-            System.Text.ASCIIEncoding bnc = new System.Text.ASCIIEncoding();
-            byte[] buf1 = bnc.GetBytes(str);
+            byte[] buf1 = Encoding.ASCII.GetBytes(str);
 
             for (int i = 0; i < str.Length; i++)
             {
@@ -3412,8 +3399,7 @@ namespace CPS_NoneDisplay.Data
                 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
             /* 字符(ASCII)转换成HEX */
 
-            System.Text.ASCIIEncoding bnc = new System.Text.ASCIIEncoding();
-            byte[] buf1 = bnc.GetBytes(str);
+            byte[] buf1 = Encoding.ASCII.GetBytes(str);
 
             for (int i = 0; i < str.Length; i++)
             {
@@ -3461,8 +3447,7 @@ namespace CPS_NoneDisplay.Data
         {
             // Up to 16 ASCII bytes, zero-filled. A longer text throws.
             byte[] buf = new byte[16];
-            System.Text.ASCIIEncoding bnc = new System.Text.ASCIIEncoding();
-            byte[] buf1 = bnc.GetBytes(data.Embeddedinformation);
+            byte[] buf1 = Encoding.ASCII.GetBytes(data.Embeddedinformation);
             for (int i = 0; i < buf1.Length; i++)
             {
                 buf[i] = buf1[i];
@@ -3480,8 +3465,7 @@ namespace CPS_NoneDisplay.Data
         {
             // 12 bytes, zero-filled. A longer serial number throws.
             byte[] buf = new byte[12];
-            System.Text.ASCIIEncoding bnc = new System.Text.ASCIIEncoding();
-            byte[] buf1 = bnc.GetBytes(data.SerialNumber);
+            byte[] buf1 = Encoding.ASCII.GetBytes(data.SerialNumber);
             for (int i = 0; i < buf1.Length; i++)
             {
                 buf[i] = buf1[i];
