@@ -984,7 +984,7 @@ namespace CPS_NoneDisplay.Data
                                 else
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
-                                    packetPageLen = (int)bufForReceiveData[0];
+                                    packetPageLen = bufForReceiveData[0];
                                     sppd = true;
                                 }
                             }
@@ -1280,7 +1280,7 @@ namespace CPS_NoneDisplay.Data
                                 else
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
-                                    packetPageLen = (int)bufForReceiveData[0];
+                                    packetPageLen = bufForReceiveData[0];
                                     sppd = true;
                                 }
                             }
@@ -1386,7 +1386,7 @@ namespace CPS_NoneDisplay.Data
                                 else
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
-                                    packetPageLen = (int)bufForReceiveData[0];
+                                    packetPageLen = bufForReceiveData[0];
                                     sppd = true;
                                 }
                             }
@@ -1837,7 +1837,7 @@ namespace CPS_NoneDisplay.Data
                                 else
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
-                                    packetPageLen = (int)bufForReceiveData[0];
+                                    packetPageLen = bufForReceiveData[0];
                                     sppd = true;
                                 }
                             }
@@ -1954,7 +1954,7 @@ namespace CPS_NoneDisplay.Data
                                     else
                                     {
                                         sp.Read(bufForReceiveData, 0, 1);
-                                        packetPageLen = (int)bufForReceiveData[0];
+                                        packetPageLen = bufForReceiveData[0];
                                         sppd = true;
                                     }
                                 }
@@ -2185,8 +2185,8 @@ namespace CPS_NoneDisplay.Data
                 str = "";
                 for (int j = 0; j < 12; j++)
                 {
-                    str += number_Table[(byte)((data1[pos + 12 * i + j] & 0xf0) >> 4)].ToString();
-                    str += number_Table[(byte)((data1[pos + 12 * i + j] & 0x0f))].ToString();
+                    str += number_Table[(data1[pos + 12 * i + j] & 0xf0) >> 4].ToString();
+                    str += number_Table[data1[pos + 12 * i + j] & 0x0f].ToString();
                 }
                 bufForData.dataSysInfor.Frequency_Measuring_Code_Table[i] = str;
             }
@@ -2451,8 +2451,8 @@ namespace CPS_NoneDisplay.Data
                 str = "";
                 for (int j = 0; j < 12; j++)
                 {
-                    str += number_Table[(byte)((code[12 * i + j] & 0xf0) >> 4)].ToString();
-                    str += number_Table[(byte)((code[12 * i + j] & 0x0f))].ToString();
+                    str += number_Table[(code[12 * i + j] & 0xf0) >> 4].ToString();
+                    str += number_Table[code[12 * i + j] & 0x0f].ToString();
                 }
                 data.Frequency_Measuring_Code_Table[i] = str;
             }
@@ -2778,8 +2778,8 @@ namespace CPS_NoneDisplay.Data
             this.sp.DataBits = 8;
             this.sp.Parity = Parity.None;
             this.sp.StopBits = StopBits.One;
-            (sp).WriteBufferSize = 1024;
-            (sp).ReadBufferSize = 1024;
+            this.sp.WriteBufferSize = 1024;
+            this.sp.ReadBufferSize = 1024;
             this.sp.DtrEnable = true;
             this.sp.RtsEnable = true;
             try
@@ -3009,12 +3009,12 @@ namespace CPS_NoneDisplay.Data
                 //true高，false低
                 if (strDat[4] == 'N')
                 {
-                    dat[0] = (byte)((byte)(val >> 8) | 0x80);
+                    dat[0] = (byte)((val >> 8) | 0x80);
                     dat[1] = (byte)val;
                 }
                 else
                 {
-                    dat[0] = (byte)((byte)(val >> 8) | 0xc0);
+                    dat[0] = (byte)((val >> 8) | 0xc0);
                     dat[1] = (byte)val;
                 }
 
@@ -3173,9 +3173,9 @@ namespace CPS_NoneDisplay.Data
                 buffer[i] = dat1[i];
             }
             buffer[7] = 0x00;
-            buffer[7] |= (byte)0x80;      /* DTMF上电、结束音 */
-            buffer[7] |= (byte)0x20;
-            buffer[7] |= (byte)0x04;
+            buffer[7] |= 0x80;      /* DTMF上电、结束音 */
+            buffer[7] |= 0x20;
+            buffer[7] |= 0x04;
             buffer[8] = 0x00;
             buffer[8] |= (byte)data.Jmp;   /* 发射时跳信道 */
             buffer[8] |= (byte)(data.Testjump << 2);//电台自检模式
@@ -3370,16 +3370,16 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((buf1[i] >= 0x30) && (buf1[i] <= 0x39))
                 {
-                    buf[i + 1] = (byte)((buf1[i] - 0x30));        /* 数字0～9 */
+                    buf[i + 1] = (byte)(buf1[i] - 0x30);        /* 数字0～9 */
 
                 }
                 else if ((buf1[i] >= 0x41) && (buf1[i] <= 0x44))
                 {
-                    buf[i + 1] = (byte)(buf1[i] - 0x41 + (char)10); /* A~D */
+                    buf[i + 1] = (byte)(buf1[i] - 0x41 + 10); /* A~D */
                 }
                 else if ((buf1[i]) == 0x2a)
                 {
-                    buf[i + 1] = (byte)(0x0E);                      /* * */
+                    buf[i + 1] = 0x0E;                      /* * */
                 }
                 else if ((buf1[i]) == 0x23)
                 {
@@ -3405,7 +3405,7 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((buf1[i] >= 0x30) && (buf1[i] <= 0x39))
                 {
-                    buf[i] = (byte)((buf1[i] - 0x30));  /* 数字0～9 */
+                    buf[i] = (byte)(buf1[i] - 0x30);  /* 数字0～9 */
 
                 }
                 else
