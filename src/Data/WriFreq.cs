@@ -1565,13 +1565,13 @@ namespace CPS_NoneDisplay.Data
                                         loadLastSetTime();
                                         for (int i = 0; i < 8; i++)
                                         {
-                                            dat2[7 + i] = lastsettime1[i];
+                                            dat2[bufIndex + i] = lastsettime1[i];
                                         }
                                         break;
                                     case 560:
                                         for (int i = 0; i < 8; i++)
                                         {
-                                            dat2[7 + i] = lastsettime2[i];
+                                            dat2[bufIndex + i] = lastsettime2[i];
                                         }
                                         break;
                                     case 568:
@@ -1601,7 +1601,7 @@ namespace CPS_NoneDisplay.Data
                                         /* 测试码 */
                                         for (int i = 0; i < 8; i++)
                                         {
-                                            dat2[7 + i] = bufcode[codeIdx++];
+                                            dat2[bufIndex + i] = bufcode[codeIdx++];
                                         }
                                         break;
                                 }
@@ -1611,27 +1611,27 @@ namespace CPS_NoneDisplay.Data
                                 switch (eepAddr)
                                 {
                                     case 960:
-                                        for (int i = 7; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < dat2.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[i - 7];
+                                            dat2[i] = DataApplication.data03c0[i - bufIndex];
                                         }
                                         break;
                                     case 968:
-                                        for (int i = 7; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < dat2.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[8 + i - 7];
+                                            dat2[i] = DataApplication.data03c0[8 + i - bufIndex];
                                         }
                                         break;
                                     case 976:
-                                        for (int i = 7; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < dat2.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[16 + i - 7];
+                                            dat2[i] = DataApplication.data03c0[16 + i - bufIndex];
                                         }
                                         break;
                                     case 984:
-                                        for (int i = 7; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < dat2.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[24 + i - 7];
+                                            dat2[i] = DataApplication.data03c0[24 + i - bufIndex];
                                         }
                                         break;
                                 }
@@ -1642,7 +1642,7 @@ namespace CPS_NoneDisplay.Data
                             dat2[5] = (byte)eepAddr;
                             for (int i = 0; i < 8; i++)
                             {
-                                bufcheckdata1[checkarray_offset1++] = dat2[7 + i];
+                                bufcheckdata1[checkarray_offset1++] = dat2[bufIndex + i];
                             }
                             Composition_Package(dat2);
                             sp.Write(send_data_package, 0, dat2.Length + 1);
@@ -1809,7 +1809,7 @@ namespace CPS_NoneDisplay.Data
                                 // data bytes. Composition_Package adds the checksum, so 40 bytes
                                 // are sent.
                                 byte[] lastPacket = new byte[39];
-                                for (int i = 0; i < dat2.Length - 8; i++)
+                                for (int i = 0; i < bufIndex; i++)
                                 {
                                     lastPacket[i] = dat2[i];
                                 }
@@ -1818,7 +1818,7 @@ namespace CPS_NoneDisplay.Data
                                 lastPacket[5] = (byte)eepAddr;
                                 lastPacket[6] = 32;
                                 Composition_Package(lastPacket);
-                                sp.Write(send_data_package, 0, 40);
+                                sp.Write(send_data_package, 0, lastPacket.Length + 1);
                                 state = STATE.STATE_WRITE2;
                                 timesForRetry = 3;
                                 flagRetry = false;
@@ -3257,7 +3257,7 @@ namespace CPS_NoneDisplay.Data
             buffer[12] = 0;
             for (int i = 0; i < buf.Length; i++)
             {
-                buffer[i + 4 + 3] = buf[i];
+                buffer[bufIndex + i] = buf[i];
             }
                 buffer[14] = (byte)(data.PowerCh + 1);
             addBufData(dataIndex, buffer);
@@ -3429,9 +3429,9 @@ namespace CPS_NoneDisplay.Data
         {
             // Copies everything after the 7-byte packet header; for a 15-byte packet that is 8
             // bytes at bufdata[eepAddr]. The parameter hides the field of the same name.
-            for (int i = 0; i < buf.Length - 7; i++)
+            for (int i = 0; i < buf.Length - bufIndex; i++)
             {
-                bufdata[eepAddr + i] = buf[7 + i];
+                bufdata[eepAddr + i] = buf[bufIndex + i];
             }
 
 
