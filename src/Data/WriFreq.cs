@@ -2150,7 +2150,6 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((data1[pos + no] < 32) || (data1[pos + no] > 126))
                     break;
-                str1[no] = 0x00;
                 str1[no] = data1[pos + no];
             }
             if (no > 0)
@@ -2164,7 +2163,6 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((data1[pos + no] < 32) || (data1[pos + no] > 126))
                     break;
-                str1[no] = 0x00;
                 str1[no] = data1[pos + no];
             }
             if (no > 0)
@@ -2316,7 +2314,6 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((data2[j - 8] < 32) || (data2[j - 8] > 126))
                     break;
-                buf[j] = 0;
                 buf[j] = data2[j - 8];
             }
             if (j > 0)
@@ -2380,7 +2377,6 @@ namespace CPS_NoneDisplay.Data
             for (j = 8; j < 12; j++)
             {
                 if ((data2[j - 8] < 32) || (data2[j - 8] > 126)) break;
-                buf[j] = 0;
                 buf[j] = data2[j - 8];
             }
             if (j > 0)
