@@ -55,7 +55,7 @@ namespace CPS_NoneDisplay.Data
         /// True once a reply's sync and length bytes have been consumed and its body is still
         /// awaited.
         /// </summary>
-        private bool sppd = false;
+        private bool headerRead = false;
         private int packetPageLen = 0;
         private int times = 1;
         /// <summary>
@@ -443,7 +443,7 @@ namespace CPS_NoneDisplay.Data
                     switch (state)
                     {
                         case STATE.STATE_UPBAUD_SEND:
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             // baud_size goes into bytes 3..6 low byte first, so 9600 is sent as
                             // 0x80, 0x25, 0x00, 0x00.
@@ -652,7 +652,7 @@ namespace CPS_NoneDisplay.Data
                     switch (state)
                     {
                         case STATE.STATE_HANDSHAKE1:
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             timer.Stop();
                             Composition_Package(handshake);
@@ -689,7 +689,7 @@ namespace CPS_NoneDisplay.Data
                                     {
                                         times = 2;
                                         single_comport = true;
-                                        sppd = false;
+                                        headerRead = false;
                                     }
                                     else
                                     {
@@ -806,7 +806,7 @@ namespace CPS_NoneDisplay.Data
                             break;
                         case STATE.STATE_HANDSHAKE4:
                             Thread.Sleep(100);
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             byte[] version = new byte[6];
                             // Five version bytes are taken from COM_Buffer starting at
@@ -962,7 +962,7 @@ namespace CPS_NoneDisplay.Data
                     switch (state)
                     {
                         case STATE.STATE_READ1:
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             Composition_Package(read_cmd);
                             sp.Write(send_data_package, 0, read_cmd.Length + 1);
@@ -974,7 +974,7 @@ namespace CPS_NoneDisplay.Data
                         case STATE.STATE_READ2:
                             Thread.Sleep(40);
 
-                            if (sp.IsOpen && sppd == false && sp.BytesToRead > 0)
+                            if (sp.IsOpen && headerRead == false && sp.BytesToRead > 0)
                             {
                                 sp.Read(bufForReceiveData, 0, 1);
                                 if (bufForReceiveData[0] != 0x24) 
@@ -985,14 +985,14 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
                                     packetPageLen = bufForReceiveData[0];
-                                    sppd = true;
+                                    headerRead = true;
                                 }
                             }
                             else if (sp.IsOpen && sp.BytesToRead == 0)
                             {
                                 break;
                             }
-                            else if (!(sp.IsOpen && sppd == true))
+                            else if (!(sp.IsOpen && headerRead == true))
                             {
                                 break;
                             }
@@ -1003,7 +1003,7 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     sp.Read(bufForReceiveData, 0, packetPageLen);
                                     times = 2;
-                                    sppd = false;
+                                    headerRead = false;
                                 }
                             }
                             else if (single_comport == false || times == 2)
@@ -1191,7 +1191,7 @@ namespace CPS_NoneDisplay.Data
                             break;
 
                         case STATE.STATE_READ3:
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             Thread.Sleep(10);
                             Composition_Package(read_finish_cmd);
@@ -1247,7 +1247,7 @@ namespace CPS_NoneDisplay.Data
                             // Convert.ToByte throws above 255. stepsAddr is only ever 128 or 32
                             // here.
                             read_cmd[6] = System.Convert.ToByte(stepsAddr);
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             Composition_Package(read_cmd);
                             sp.Write(send_data_package, 0, read_cmd.Length + 1);
@@ -1259,7 +1259,7 @@ namespace CPS_NoneDisplay.Data
                             break;
                         case STATE.STATE_TYPE2_READ1:
                             read_cmd[6] = System.Convert.ToByte(stepsAddr);
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             Composition_Package(read_cmd);
                             sp.Write(send_data_package, 0, read_cmd.Length + 1);
@@ -1270,7 +1270,7 @@ namespace CPS_NoneDisplay.Data
                         case STATE.STATE_NEW_READ2:
                             Thread.Sleep(40);/*延时40ms解决接受数据超时问题*/
                             /* 等待返回握手信息 */
-                            if (sp.IsOpen && sppd == false && sp.BytesToRead > 0)
+                            if (sp.IsOpen && headerRead == false && sp.BytesToRead > 0)
                             {
                                 sp.Read(bufForReceiveData, 0, 1);
                                 if (bufForReceiveData[0] != 0x24)
@@ -1281,14 +1281,14 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
                                     packetPageLen = bufForReceiveData[0];
-                                    sppd = true;
+                                    headerRead = true;
                                 }
                             }
                             else if (sp.IsOpen && sp.BytesToRead == 0)
                             {
                                 break;
                             }
-                            else if (!(sp.IsOpen && sppd == true))
+                            else if (!(sp.IsOpen && headerRead == true))
                             {
                                 break;
                             }
@@ -1300,7 +1300,7 @@ namespace CPS_NoneDisplay.Data
                                 if (sp.BytesToRead == packetPageLen)
                                 {
                                     times = 2;
-                                    sppd = false;
+                                    headerRead = false;
                                     sp.Read(bufForReceiveData, 0, packetPageLen);
 
                                 }
@@ -1364,7 +1364,7 @@ namespace CPS_NoneDisplay.Data
                             break;
 
                         case STATE.STATE_NEW_READ3:
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             Thread.Sleep(10);
                             Composition_Package(read_finish_cmd);
@@ -1376,7 +1376,7 @@ namespace CPS_NoneDisplay.Data
                         case STATE.STATE_READ4:
                             Thread.Sleep(10);/*延时10ms解决接受数据超时问题*/
                             /* 等待返回握手信息 */
-                            if (sp.IsOpen && sppd == false && sp.BytesToRead > 0)
+                            if (sp.IsOpen && headerRead == false && sp.BytesToRead > 0)
                             {
                                 sp.Read(bufForReceiveData, 0, 1);
                                 if (bufForReceiveData[0] != 0x24)
@@ -1387,14 +1387,14 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
                                     packetPageLen = bufForReceiveData[0];
-                                    sppd = true;
+                                    headerRead = true;
                                 }
                             }
                             else if (sp.IsOpen && sp.BytesToRead == 0)
                             {
                                 break;
                             }
-                            else if (!(sp.IsOpen && sppd == true))
+                            else if (!(sp.IsOpen && headerRead == true))
                             {
                                 break;
                             }
@@ -1405,7 +1405,7 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     sp.Read(bufForReceiveData, 0, packetPageLen);
                                     times = 2;
-                                    sppd = false;
+                                    headerRead = false;
                                 }
                             }
                             else if (single_comport == false || times == 2)
@@ -1482,7 +1482,7 @@ namespace CPS_NoneDisplay.Data
                     {
                         case STATE.STATE_WRITE1:
                             Thread.Sleep(40);
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             if (eepAddr >= 0 && eepAddr < 256)
                             {
@@ -1711,7 +1711,7 @@ namespace CPS_NoneDisplay.Data
                             }
                             else
                             {
-                                sppd = false;
+                                headerRead = false;
                                 times = 1;
                                 Composition_Package(write_finish_cmd);
                                 sp.Write(send_data_package, 0, write_finish_cmd.Length + 1);
@@ -1777,7 +1777,7 @@ namespace CPS_NoneDisplay.Data
                     {
                         case STATE.STATE_WRITE1:
                             Thread.Sleep(40);
-                            sppd = false;
+                            headerRead = false;
                             times = 1;
                             if (eepAddr >= 0 && eepAddr < 256)
                             {
@@ -1827,7 +1827,7 @@ namespace CPS_NoneDisplay.Data
 
                         case STATE.STATE_WRITE2:
                             /* 等待返回写频信息 */
-                            if (sp.IsOpen && sppd == false && sp.BytesToRead > 0)
+                            if (sp.IsOpen && headerRead == false && sp.BytesToRead > 0)
                             {
                                 sp.Read(bufForReceiveData, 0, 1);
                                 if (bufForReceiveData[0] != 0x24)
@@ -1838,14 +1838,14 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
                                     packetPageLen = bufForReceiveData[0];
-                                    sppd = true;
+                                    headerRead = true;
                                 }
                             }
                             else if (sp.IsOpen && sp.BytesToRead == 0)
                             {
                                 break;
                             }
-                            else if (!(sp.IsOpen && sppd == true))
+                            else if (!(sp.IsOpen && headerRead == true))
                             {
                                 break;
                             }
@@ -1856,7 +1856,7 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     sp.Read(bufForReceiveData, 0, packetPageLen);
                                     times = 2;
-                                    sppd = false;
+                                    headerRead = false;
                                 }
                             }
                             else if (single_comport == false || times == 2)
@@ -1925,7 +1925,7 @@ namespace CPS_NoneDisplay.Data
                             }
                             else
                             {
-                                sppd = false;
+                                headerRead = false;
                                 times = 1;
                                 Composition_Package(write_finish_cmd);
                                 sp.Write(send_data_package, 0, write_finish_cmd.Length + 1);
@@ -1944,7 +1944,7 @@ namespace CPS_NoneDisplay.Data
                             else
                             {
                                 Thread.Sleep(10);
-                                if (sp.IsOpen && sppd == false && sp.BytesToRead > 0)
+                                if (sp.IsOpen && headerRead == false && sp.BytesToRead > 0)
                                 {
                                     sp.Read(bufForReceiveData, 0, 1);
                                     if (bufForReceiveData[0] != 0x24)
@@ -1955,14 +1955,14 @@ namespace CPS_NoneDisplay.Data
                                     {
                                         sp.Read(bufForReceiveData, 0, 1);
                                         packetPageLen = bufForReceiveData[0];
-                                        sppd = true;
+                                        headerRead = true;
                                     }
                                 }
                                 else if (sp.IsOpen && sp.BytesToRead == 0)
                                 {
                                     break;
                                 }
-                                else if (!(sp.IsOpen && sppd == true))
+                                else if (!(sp.IsOpen && headerRead == true))
                                 {
                                     break;
                                 }
@@ -1973,7 +1973,7 @@ namespace CPS_NoneDisplay.Data
                                     {
                                         sp.Read(bufForReceiveData, 0, packetPageLen);
                                         times = 2;
-                                        sppd = false;
+                                        headerRead = false;
                                     }
                                 }
                                 else if (single_comport == false || times == 2)
