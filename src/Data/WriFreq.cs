@@ -702,7 +702,7 @@ namespace CPS_NoneDisplay.Data
                             break;
                         case STATE.STATE_HANDSHAKE3:
                             wF1 = new WriFreq1(sP, dataApp.dataRadioInfo, WRIFREQ_DIR.DIR_READ);
-                            int f = 0;/* 是否需要M830-Z1 */
+                            int mismatches = 0;/* 是否需要M830-Z1 */
 
                             // The model text in the reply starts at COM_Buffer[3]. The first model
                             // string is compared first; only after its first mismatch is the
@@ -713,39 +713,39 @@ namespace CPS_NoneDisplay.Data
                             string M832Z1 = "M832-Z1";
                             int bufForDataModel = bufForData.dataRadioInfo.Model;
 
-                            byte[] buf111 = System.Text.Encoding.ASCII.GetBytes(MyModel);
-                            byte[] buf232 = System.Text.Encoding.ASCII.GetBytes(M832Z1);
+                            byte[] modelBytes = System.Text.Encoding.ASCII.GetBytes(MyModel);
+                            byte[] M832Z1Bytes = System.Text.Encoding.ASCII.GetBytes(M832Z1);
 
-                            int modelLen = buf111.Length;
-                            int M832Z1Len = buf232.Length;
+                            int modelLen = modelBytes.Length;
+                            int M832Z1Len = M832Z1Bytes.Length;
 
 
 
                             if (opDir == WRIFREQ_DIR.DIR_READ)
                             {
 
-                                if (f == 0)
+                                if (mismatches == 0)
                                 {
                                     for (int j = 1; j < 1 + modelLen; j++)
                                     {
-                                        if (buf111[j - 1] == COM_Buffer[2 + j])/*判断接受的机型是否是所选的机型*/
+                                        if (modelBytes[j - 1] == COM_Buffer[2 + j])/*判断接受的机型是否是所选的机型*/
                                         {
                                             bufForDataModel = 0;
 
                                         }
                                         else
                                         {
-                                            f = f + 1;
+                                            mismatches = mismatches + 1;
                                             break;
                                         }
                                     }
                                 }
 
-                                if (f == 1)
+                                if (mismatches == 1)
                                 {
                                     for (int j = 1; j < 1 + M832Z1Len; j++)
                                     {
-                                        if (buf232[j - 1] == COM_Buffer[2 + j])
+                                        if (M832Z1Bytes[j - 1] == COM_Buffer[2 + j])
                                         {
                                             bufForDataModel = 0;
 
@@ -768,23 +768,23 @@ namespace CPS_NoneDisplay.Data
                                 // HANDSHAKE3, and the loop repeats until the retry timer ends it.
                                 if (bufForDataModel == 0)
                                 {
-                                    if (f == 0)
+                                    if (mismatches == 0)
                                     {
                                         for (int j = 1; j < 1 + modelLen; j++)
                                         {
-                                            if (buf111[j - 1] != COM_Buffer[2 + j])/*判断接受的机型是否是所选的机型*/
+                                            if (modelBytes[j - 1] != COM_Buffer[2 + j])/*判断接受的机型是否是所选的机型*/
                                             {
-                                                f = f + 1;
+                                                mismatches = mismatches + 1;
                                                 break;
                                             }
                                         }
                                     }
 
-                                    if (f == 1)
+                                    if (mismatches == 1)
                                     {
                                         for (int j = 1; j < 1 + M832Z1Len; j++)
                                         {
-                                            if (buf232[j - 1] != COM_Buffer[2 + j])
+                                            if (M832Z1Bytes[j - 1] != COM_Buffer[2 + j])
                                             {
                                                 flagTransmitting = false;
                                                 return RESULT_STATE.ILLEAGE_MODEL;
