@@ -613,15 +613,15 @@ namespace CPS_NoneDisplay.Data
         {
             // Returns 0 when the first length bytes of both arrays match, and 1 otherwise. length
             // must not exceed either array.
-            int IsEqual = 0;
-            for (IsEqual = 0; IsEqual < length; IsEqual++)
+            int i = 0;
+            for (i = 0; i < length; i++)
             {
-                if (data1[IsEqual] != data2[IsEqual])
+                if (data1[i] != data2[i])
                 {
                     break;
                 }
             }
-            if (IsEqual == length)
+            if (i == length)
             {
                 return 0;
             }
