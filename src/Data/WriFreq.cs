@@ -451,7 +451,7 @@ namespace CPS_NoneDisplay.Data
                             baud[4] = (byte)(baud_size >> 8);
                             baud[5] = (byte)(baud_size >> 16);
                             baud[6] = (byte)(baud_size >> 24);
-                            Composition_BandPackage(baud);
+                            Composition_BaudPackage(baud);
                             sp.Write(send_data_package, 0, baud.Length);
 
                             state = STATE.STATE_UPBAUD_RECEPTION;
@@ -3514,7 +3514,7 @@ namespace CPS_NoneDisplay.Data
         /// that range is bytes 1..9. Byte 9 is 0 in the template, so the checksum equals the XOR of
         /// bytes 1..8.
         /// </summary>
-        private void Composition_BandPackage(byte[] data)
+        private void Composition_BaudPackage(byte[] data)
         {
             int i = (data.Length);
             byte chk = 0;
