@@ -1234,7 +1234,7 @@ namespace CPS_NoneDisplay.Data
         }
         private bool newReadInfo()
         {
-            byte[] large_datalen = new byte[1024];
+            byte[] readImage = new byte[1024];
             ushort stepsAddr = 128; /* 每一步读取的字节数*/
             while (flagTransmitting)
             {
@@ -1322,11 +1322,11 @@ namespace CPS_NoneDisplay.Data
                                     if (xorChecksum(bufForReceiveData, pktIdx, pkt_count) == bufForReceiveData[chkIdx])
                                     {
                                         // Each reply's data is stored at its own address in
-                                        // large_datalen, so the decoders below can use absolute
+                                        // readImage, so the decoders below can use absolute
                                         // addresses such as 0x200 and 0x238. bufForReceiveData has
                                         // 206 bytes, enough for a 128-byte reply: 5 bytes before
                                         // the data, the data, then the checksum.
-                                        Array.Copy(bufForReceiveData, dataIdx, large_datalen, eepAddr, stepsAddr);
+                                        Array.Copy(bufForReceiveData, dataIdx, readImage, eepAddr, stepsAddr);
                                         eepAddr += stepsAddr;
                                         // Reads 128-byte blocks at 0, 128, 512 and 640, then
                                         // 32-byte blocks at 960 and 992, where explainRadioInfo
@@ -1425,10 +1425,10 @@ namespace CPS_NoneDisplay.Data
                                         // system fields of bufForData unchanged.
                                         if (bufForReceiveData[ack_nackIdx] == COM_ACK)
                                         {
-                                            getChannelCFG_Large_HexToStr1(large_datalen);
-                                            explainSetData(large_datalen); 
-                                            explainFreqMeasureCode(large_datalen);
-                                            explainRadioInfo(large_datalen);
+                                            getChannelCFG_Large_HexToStr1(readImage);
+                                            explainSetData(readImage); 
+                                            explainFreqMeasureCode(readImage);
+                                            explainRadioInfo(readImage);
                                             flagTransmitting = false;
                                             return true;
                                         }
