@@ -951,7 +951,7 @@ namespace CPS_NoneDisplay.Data
         {
             byte[] data1 = new byte[8];     /* 十个八位数据包数据与字符混合包一 */
             byte[] data2 = new byte[8];     /* 十个八位数据包数据与字符混合包二 */
-            byte[] data10 = new byte[192];
+            byte[] bufcode = new byte[192];
             int codeIdx = 0;
             byte[] buf = new byte[1];
             state = STATE.STATE_READ1;
@@ -1103,15 +1103,15 @@ namespace CPS_NoneDisplay.Data
                                             else if (eepAddr >= 568 && eepAddr <= 752)
                                             {
                                                 // 24 blocks from 568 to 752 fill the 192-byte
-                                                // data10. The 16 codes are decoded only when the
+                                                // bufcode. The 16 codes are decoded only when the
                                                 // block at 752 arrives.
                                                 for (int i = 0; i < data_count; i++)
                                                 {
-                                                    data10[codeIdx++] = data1[i];
+                                                    bufcode[codeIdx++] = data1[i];
                                                 }
                                                 if (eepAddr == 752)
                                                 {
-                                                    explainFreqMeasureCode(data10, bufForData.dataSysInfor);
+                                                    explainFreqMeasureCode(bufcode, bufForData.dataSysInfor);
                                                 }
                                             }
                                         }
@@ -2128,9 +2128,9 @@ namespace CPS_NoneDisplay.Data
             no = 40;
             // The 16 bytes from 0x228 hold the "yyyy-MM-dd HH:mm" text written by loadLastSetTime,
             // 8 bytes at 0x228 and 8 at 0x230.
-            byte[] buf8 = new byte[16];
-            System.Array.Copy(data, pos + no, buf8, 0, buf8.Length);
-            bufForData.dataSysInfor.Last_set_time = explainLastSetTime2(buf8);
+            byte[] timeBytes = new byte[16];
+            System.Array.Copy(data, pos + no, timeBytes, 0, timeBytes.Length);
+            bufForData.dataSysInfor.Last_set_time = explainLastSetTime2(timeBytes);
         }
 
         /// <summary>
@@ -2145,15 +2145,15 @@ namespace CPS_NoneDisplay.Data
             int no;
             string str = "";
 
-            byte[] str1 = new byte[16];
+            byte[] buf = new byte[16];
             for (no = 0; no < (16); no++)
             {
                 if ((data1[pos + no] < 32) || (data1[pos + no] > 126))
                     break;
-                str1[no] = data1[pos + no];
+                buf[no] = data1[pos + no];
             }
             if (no > 0)
-                str = Encoding.ASCII.GetString(str1, 0, no);
+                str = Encoding.ASCII.GetString(buf, 0, no);
             else
                 str = "";
             bufForData.dataRadioInfo.SerialNumber = str;
@@ -2163,10 +2163,10 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((data1[pos + no] < 32) || (data1[pos + no] > 126))
                     break;
-                str1[no] = data1[pos + no];
+                buf[no] = data1[pos + no];
             }
             if (no > 0)
-                str = Encoding.ASCII.GetString(str1, 0, no);
+                str = Encoding.ASCII.GetString(buf, 0, no);
             else
                 str = "";
             bufForData.dataRadioInfo.Embeddedinformation = str;
@@ -3306,10 +3306,10 @@ namespace CPS_NoneDisplay.Data
             // Pads the text to 8 hex digits and returns 4 bytes, so "1a2b" becomes 00 00 1A 2B.
             // More than 8 digits throws.
             byte[] buf = new byte[4];
-            string time = data.PadLeft(8, '0');
-            for (int i = 0; i < time.Length / 2; i++)
+            string str = data.PadLeft(8, '0');
+            for (int i = 0; i < str.Length / 2; i++)
             {
-                buf[i] = Convert.ToByte(time.Substring(i * 2, 2), 16);
+                buf[i] = Convert.ToByte(str.Substring(i * 2, 2), 16);
             }
             return buf;
         }
