@@ -141,18 +141,19 @@ namespace CPS_NoneDisplay.Data
 
         /// <summary>
         /// 7 header bytes (the address goes in bytes 4 and 5, byte 6 is the count 8), then 8 data
-        /// bytes of 0xFF. dat1 stays a clean template while dat2 is filled and sent.
+        /// bytes of 0xFF. write_template stays a clean template while write_cmd is filled and
+        /// sent.
         /// </summary>
-        private byte[] dat1 = new byte[] { 0x24, 0x0D,  0x01, 0x57, 0x00, 0x00, 0x08,
+        private byte[] write_template = new byte[] { 0x24, 0x0D,  0x01, 0x57, 0x00, 0x00, 0x08,
             0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff };
-        private byte[] dat2 = new byte[] { 0x24, 0x0D,  0x01, 0x57, 0x00, 0x00, 0x08,
+        private byte[] write_cmd = new byte[] { 0x24, 0x0D,  0x01, 0x57, 0x00, 0x00, 0x08,
             0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff };
 
         /// <summary>
-        /// Same header with count 0x80 (128), followed by 128 data bytes. new_dat2 is the clean
-        /// copy.
+        /// Same header with count 0x80 (128), followed by 128 data bytes. new_write_template is the
+        /// clean copy.
         /// </summary>
-        private byte[] new_dat1 = new byte[] { 0x24, 0x0D,  0x01, 0x57, 0x00, 0x00, 0x80,
+        private byte[] new_write_cmd = new byte[] { 0x24, 0x0D,  0x01, 0x57, 0x00, 0x00, 0x80,
              //8
             0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff,
             //16
@@ -185,7 +186,7 @@ namespace CPS_NoneDisplay.Data
             0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff,
             //128
             0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
-        private byte[] new_dat2 = new byte[] { 0x24, 0x0D, 0x01, 0x57, 0x00, 0x00, 0x80,
+        private byte[] new_write_template = new byte[] { 0x24, 0x0D, 0x01, 0x57, 0x00, 0x00, 0x80,
             //8
             0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff,
             //16
@@ -1490,31 +1491,31 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     byte[] subAudio = new byte[2];
                                     subAudio = caculateSubAudio(appData.dataChannelInfor[numOfChannel].RxCtsDcs);
-                                    dat2[7] = subAudio[0];
-                                    dat2[8] = subAudio[1];
+                                    write_cmd[7] = subAudio[0];
+                                    write_cmd[8] = subAudio[1];
                                     subAudio = caculateSubAudio(appData.dataChannelInfor[numOfChannel].TxCtsDcs);
-                                    dat2[9] = subAudio[0];
-                                    dat2[10] = subAudio[1];
+                                    write_cmd[9] = subAudio[0];
+                                    write_cmd[10] = subAudio[1];
                                     // Control bytes 11..13 of the packet are rebuilt from zero
                                     // with the bit layout getChannelCFG_HexToStr reads: power bit
                                     // 7, bandwidth bit 6, test code type bits 2-3, detected code
                                     // bit 1, jump bit 0.
-                                    dat2[11] = dat2[12] = dat2[13] = 0x00;
+                                    write_cmd[11] = write_cmd[12] = write_cmd[13] = 0x00;
                                     /* 信道数据状态控制字12 */
-                                    dat2[11] |= (byte)(appData.dataChannelInfor[numOfChannel].PowerMode << 7);
-                                    dat2[11] |= (byte)(appData.dataChannelInfor[numOfChannel].BandWide << 6);
-                                    dat2[11] |= 0;
-                                    dat2[11] |= (byte)(appData.dataChannelInfor[numOfChannel].Test_Code_Type << 2);
-                                    dat2[11] |= (byte)(appData.dataChannelInfor[numOfChannel].Detected_Code << 1);
-                                    dat2[11] |= (byte)appData.dataChannelInfor[numOfChannel].JmpFreq;
+                                    write_cmd[11] |= (byte)(appData.dataChannelInfor[numOfChannel].PowerMode << 7);
+                                    write_cmd[11] |= (byte)(appData.dataChannelInfor[numOfChannel].BandWide << 6);
+                                    write_cmd[11] |= 0;
+                                    write_cmd[11] |= (byte)(appData.dataChannelInfor[numOfChannel].Test_Code_Type << 2);
+                                    write_cmd[11] |= (byte)(appData.dataChannelInfor[numOfChannel].Detected_Code << 1);
+                                    write_cmd[11] |= (byte)appData.dataChannelInfor[numOfChannel].JmpFreq;
                                     /* 信道数据状态控制字13 */
-                                    dat2[12] |= (byte)(appData.dataChannelInfor[numOfChannel].Cepstrum << 7);
-                                    dat2[12] |= (byte)(appData.dataChannelInfor[numOfChannel].EscapeNet << 6);
-                                    dat2[12] |= 0;
-                                    dat2[12] |= (byte)(appData.dataChannelInfor[numOfChannel].BusyLock << 4);
-                                    dat2[12] |= 0;
+                                    write_cmd[12] |= (byte)(appData.dataChannelInfor[numOfChannel].Cepstrum << 7);
+                                    write_cmd[12] |= (byte)(appData.dataChannelInfor[numOfChannel].EscapeNet << 6);
+                                    write_cmd[12] |= 0;
+                                    write_cmd[12] |= (byte)(appData.dataChannelInfor[numOfChannel].BusyLock << 4);
+                                    write_cmd[12] |= 0;
                                     /* 信道数据状态控制字14 */
-                                    dat2[13] |= (byte)appData.dataChannelInfor[numOfChannel].Special_Code;
+                                    write_cmd[13] |= (byte)appData.dataChannelInfor[numOfChannel].Special_Code;
                                     numOfChannel++;
                                 }
                                 else
@@ -1524,15 +1525,15 @@ namespace CPS_NoneDisplay.Data
                                     if (appData.dataChannelInfor[numOfChannel].RxFreq != "")
                                     {
                                         byte[] freq = caculateFreqForTx(appData.dataChannelInfor[numOfChannel].RxFreq);
-                                        dat2[7] = freq[0];
-                                        dat2[8] = freq[1];
-                                        dat2[9] = freq[2];
-                                        dat2[10] = freq[3];
+                                        write_cmd[7] = freq[0];
+                                        write_cmd[8] = freq[1];
+                                        write_cmd[9] = freq[2];
+                                        write_cmd[10] = freq[3];
                                         freq = caculateFreqForTx(appData.dataChannelInfor[numOfChannel].TxFreq);
-                                        dat2[11] = freq[0];
-                                        dat2[12] = freq[1];
-                                        dat2[13] = freq[2];
-                                        dat2[14] = freq[3];
+                                        write_cmd[11] = freq[0];
+                                        write_cmd[12] = freq[1];
+                                        write_cmd[13] = freq[2];
+                                        write_cmd[14] = freq[3];
                                     }
                                 }
                             }
@@ -1541,22 +1542,22 @@ namespace CPS_NoneDisplay.Data
                                 switch (eepAddr)
                                 {
                                     case 512:
-                                        loadProgramPwd(dat2, appData.dataSysInfor);
+                                        loadProgramPwd(write_cmd, appData.dataSysInfor);
                                         // Byte 13 of the password packet, address 0x206, is sent
                                         // as 0 on this path.
-                                        dat2[13] = 0;
+                                        write_cmd[13] = 0;
                                         break;
                                     case 520:
-                                        loadSystemData1(dat2, appData.dataSysInfor);
+                                        loadSystemData1(write_cmd, appData.dataSysInfor);
                                         break;
                                     case 528:
-                                        loadSystemData2(dat2, appData.dataSysInfor);
+                                        loadSystemData2(write_cmd, appData.dataSysInfor);
                                         break;
                                     case 536:
-                                        loadSystemData3(dat2, appData.dataSysInfor);
+                                        loadSystemData3(write_cmd, appData.dataSysInfor);
                                         break;
                                     case 544:
-                                        loadSystemData4(dat2, appData.dataSysInfor);
+                                        loadSystemData4(write_cmd, appData.dataSysInfor);
                                         break;
                                     case 552:
                                         // loadLastSetTime refreshes both halves from the clock.
@@ -1565,13 +1566,13 @@ namespace CPS_NoneDisplay.Data
                                         loadLastSetTime();
                                         for (int i = 0; i < 8; i++)
                                         {
-                                            dat2[bufIndex + i] = lastsettime1[i];
+                                            write_cmd[bufIndex + i] = lastsettime1[i];
                                         }
                                         break;
                                     case 560:
                                         for (int i = 0; i < 8; i++)
                                         {
-                                            dat2[bufIndex + i] = lastsettime2[i];
+                                            write_cmd[bufIndex + i] = lastsettime2[i];
                                         }
                                         break;
                                     case 568:
@@ -1601,7 +1602,7 @@ namespace CPS_NoneDisplay.Data
                                         /* 测试码 */
                                         for (int i = 0; i < 8; i++)
                                         {
-                                            dat2[bufIndex + i] = bufcode[codeIdx++];
+                                            write_cmd[bufIndex + i] = bufcode[codeIdx++];
                                         }
                                         break;
                                 }
@@ -1611,41 +1612,41 @@ namespace CPS_NoneDisplay.Data
                                 switch (eepAddr)
                                 {
                                     case 960:
-                                        for (int i = bufIndex; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < write_cmd.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[i - bufIndex];
+                                            write_cmd[i] = DataApplication.data03c0[i - bufIndex];
                                         }
                                         break;
                                     case 968:
-                                        for (int i = bufIndex; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < write_cmd.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[8 + i - bufIndex];
+                                            write_cmd[i] = DataApplication.data03c0[8 + i - bufIndex];
                                         }
                                         break;
                                     case 976:
-                                        for (int i = bufIndex; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < write_cmd.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[16 + i - bufIndex];
+                                            write_cmd[i] = DataApplication.data03c0[16 + i - bufIndex];
                                         }
                                         break;
                                     case 984:
-                                        for (int i = bufIndex; i < dat2.Length; i++)
+                                        for (int i = bufIndex; i < write_cmd.Length; i++)
                                         {
-                                            dat2[i] = DataApplication.data03c0[24 + i - bufIndex];
+                                            write_cmd[i] = DataApplication.data03c0[24 + i - bufIndex];
                                         }
                                         break;
                                 }
                             }
                             // The address goes out big-endian in bytes 4 and 5, so 0x238 is sent
                             // as 0x02, 0x38.
-                            dat2[4] = (byte)(eepAddr >> 8);
-                            dat2[5] = (byte)eepAddr;
+                            write_cmd[4] = (byte)(eepAddr >> 8);
+                            write_cmd[5] = (byte)eepAddr;
                             for (int i = 0; i < 8; i++)
                             {
-                                bufcheckdata1[checkarray_offset1++] = dat2[bufIndex + i];
+                                bufcheckdata1[checkarray_offset1++] = write_cmd[bufIndex + i];
                             }
-                            Composition_Package(dat2);
-                            sp.Write(send_data_package, 0, dat2.Length + 1);
+                            Composition_Package(write_cmd);
+                            sp.Write(send_data_package, 0, write_cmd.Length + 1);
                             state = STATE.STATE_WRITE2;
                             timesForRetry = 3;
                             flagRetry = false;
@@ -1678,12 +1679,12 @@ namespace CPS_NoneDisplay.Data
                                         {
                                             eepAddr = 960;
                                         }
-                                        // dat2 is reset from the all-0xFF template dat1 before the
-                                        // next packet, so fields not written for that address stay
-                                        // 0xFF.
-                                        for (int i = 0; i < dat1.Length; i++)
+                                        // write_cmd is reset from the all-0xFF template
+                                        // write_template before the next packet, so fields not
+                                        // written for that address stay 0xFF.
+                                        for (int i = 0; i < write_template.Length; i++)
                                         {
-                                            dat2[i] = dat1[i];
+                                            write_cmd[i] = write_template[i];
                                         }
                                         state = STATE.STATE_WRITE1;
                                     }
@@ -1781,37 +1782,37 @@ namespace CPS_NoneDisplay.Data
                             times = 1;
                             if (eepAddr >= 0 && eepAddr < 256)
                             {
-                                Array.Copy(bufdata, eepAddr, new_dat1, bufIndex, stepsAddr);
-                                new_dat1[4] = (byte)(eepAddr >> 8);
+                                Array.Copy(bufdata, eepAddr, new_write_cmd, bufIndex, stepsAddr);
+                                new_write_cmd[4] = (byte)(eepAddr >> 8);
                                 // Convert.ToByte throws above 255. This branch only runs with
                                 // eepAddr below 256.
-                                new_dat1[5] = System.Convert.ToByte(eepAddr);
-                                Composition_Package(new_dat1);
-                                sp.Write(send_data_package, 0, new_dat1.Length + 1);
+                                new_write_cmd[5] = System.Convert.ToByte(eepAddr);
+                                Composition_Package(new_write_cmd);
+                                sp.Write(send_data_package, 0, new_write_cmd.Length + 1);
                                 state = STATE.STATE_WRITE2;
                                 timesForRetry = 3;
                                 flagRetry = false;
                             }
                             else if (eepAddr >= 512 && eepAddr < 768)
                             {
-                                Array.Copy(bufdata, eepAddr, new_dat1, bufIndex, stepsAddr);
-                                new_dat1[4] = (byte)(eepAddr >> 8);
-                                new_dat1[5] = (byte)eepAddr;
-                                Composition_Package(new_dat1);
-                                sp.Write(send_data_package, 0, new_dat1.Length + 1);
+                                Array.Copy(bufdata, eepAddr, new_write_cmd, bufIndex, stepsAddr);
+                                new_write_cmd[4] = (byte)(eepAddr >> 8);
+                                new_write_cmd[5] = (byte)eepAddr;
+                                Composition_Package(new_write_cmd);
+                                sp.Write(send_data_package, 0, new_write_cmd.Length + 1);
                                 state = STATE.STATE_WRITE2;
                                 timesForRetry = 3;
                                 flagRetry = false;
                             }
                             else if (eepAddr >= 960 && eepAddr <= 984)
                             {
-                                // The last packet is 39 bytes: the 7 header bytes of dat2 plus 32
-                                // data bytes. Composition_Package adds the checksum, so 40 bytes
+                                // The last packet is 39 bytes: the 7 header bytes of write_cmd plus
+                                // 32 data bytes. Composition_Package adds the checksum, so 40 bytes
                                 // are sent.
                                 byte[] lastPacket = new byte[39];
                                 for (int i = 0; i < bufIndex; i++)
                                 {
-                                    lastPacket[i] = dat2[i];
+                                    lastPacket[i] = write_cmd[i];
                                 }
                                 Array.Copy(bufdata, eepAddr, lastPacket, bufIndex, 32);
                                 lastPacket[4] = (byte)(eepAddr >> 8);
@@ -1893,11 +1894,12 @@ namespace CPS_NoneDisplay.Data
                                                         {
                                                             eepAddr = 960;
                                                         }
-                                                        for (int i = 0; i < new_dat2.Length; i++)
+                                                        for (int i = 0; i < new_write_template.Length; i++)
                                                         {
-                                                            // new_dat1 is reset from new_dat2, which is never
+                                                            // new_write_cmd is reset from
+                                                            // new_write_template, which is never
                                                             // modified.
-                                                            new_dat1[i] = new_dat2[i];
+                                                            new_write_cmd[i] = new_write_template[i];
                                                         }
                                                         state = STATE.STATE_WRITE1;
                                                     }
@@ -3104,15 +3106,15 @@ namespace CPS_NoneDisplay.Data
 
             /*根据波特率项起始地址*/
             dataIndex = 0x200;
-            loadProgramPwd(dat2, appData.dataSysInfor);
+            loadProgramPwd(write_cmd, appData.dataSysInfor);
             dataIndex = 0x208;
-            loadSystemData1(dat2, appData.dataSysInfor);
+            loadSystemData1(write_cmd, appData.dataSysInfor);
             dataIndex = 0x210;
-            loadSystemData2(dat2, appData.dataSysInfor);
+            loadSystemData2(write_cmd, appData.dataSysInfor);
             dataIndex = 0x218;
-            loadSystemData3(dat2, appData.dataSysInfor);
+            loadSystemData3(write_cmd, appData.dataSysInfor);
             dataIndex = 0x220;
-            loadSystemData4(dat2, appData.dataSysInfor);
+            loadSystemData4(write_cmd, appData.dataSysInfor);
             dataIndex = 0x228;
             loadLastSetTime();
             dataIndex = 0x230;
@@ -3142,13 +3144,13 @@ namespace CPS_NoneDisplay.Data
         #region
         private void loadSystemData1(byte[] buffer, DataSystemInfo data)
         {
-            // Each load method copies the 15-byte dat1 template (7 header bytes, then 8 × 0xFF)
+            // Each load method copies the 15-byte write_template (7 header bytes, then 8 × 0xFF)
             // into buffer, fills data bytes 7..14, and copies them to bufdata at dataIndex. In the
             // 0x208 block the order is ToT, TOT alarm, TOT key-again, TOT resume, squelch, VOX
             // level, VOX delay + 1, Save.
-            for (int i = 0; i < dat1.Length; i++)
+            for (int i = 0; i < write_template.Length; i++)
             {
-                buffer[i] = dat1[i];
+                buffer[i] = write_template[i];
             }
             buffer[7] = (byte)data.ToT;
             buffer[8] = (byte)data.TOTAlarm;
@@ -3164,9 +3166,9 @@ namespace CPS_NoneDisplay.Data
         #region
         private void loadSystemData2(byte[] buffer, DataSystemInfo data)
         {
-            for (int i = 0; i < dat1.Length; i++)
+            for (int i = 0; i < write_template.Length; i++)
             {
-                buffer[i] = dat1[i];
+                buffer[i] = write_template[i];
             }
             buffer[7] = 0x00;
             buffer[7] |= 0x80;      /* DTMF上电、结束音 */
@@ -3193,9 +3195,9 @@ namespace CPS_NoneDisplay.Data
         private void loadSystemData3(byte[] buffer, DataSystemInfo data)
         {
             int i;
-            for (i = 0; i < dat1.Length; i++)
+            for (i = 0; i < write_template.Length; i++)
             {
-                buffer[i] = dat1[i];
+                buffer[i] = write_template[i];
             }
             /* 按键功能设置扫描方式  首信道 */
             buffer[9] = (byte)data.Scanmode;
@@ -3208,9 +3210,9 @@ namespace CPS_NoneDisplay.Data
         #region
         private void loadSystemData4(byte[] buffer, DataSystemInfo data)
         {
-            for (int i = 0; i < dat1.Length; i++)
+            for (int i = 0; i < write_template.Length; i++)
             {
-                buffer[i] = dat1[i];
+                buffer[i] = write_template[i];
             }
             /* 按键功能设置单PF1  单按短按  单按长按 PF1 */
             buffer[7] = (byte)data.PF1Short;
@@ -3240,9 +3242,9 @@ namespace CPS_NoneDisplay.Data
             // The six password bytes (7..12) are cleared to 0 and then overwritten with the ASCII
             // password, so at most six bytes fit. Byte 13 keeps the 0xFF from the template, and
             // byte 14 holds PowerCh + 1, stored 1-based.
-            for (int i = 0; i < dat1.Length; i++)
+            for (int i = 0; i < write_template.Length; i++)
             {
-                buffer[i] = dat1[i];
+                buffer[i] = write_template[i];
             }
             buf = Encoding.ASCII.GetBytes(data.ProgramPwd);
             buffer[7] = 0;
