@@ -59,7 +59,7 @@ namespace CPS_NoneDisplay.Data
         private int packetPageLen = 0;
         private int times = 1;
         /// <summary>
-        /// Index of the band byte in bufForReceiveData, used by explainFreqBand and setRadioInfo2.
+        /// Index of the band byte in bufForReceiveData, used by explainFreqBand and checkFreqBand.
         /// </summary>
         private int FreqRangeByteIndex = 8;
         private int pkt_count = 0;
@@ -276,7 +276,7 @@ namespace CPS_NoneDisplay.Data
         /// Ticks of 400 ms left before the timer gives up on the current wait.
         /// </summary>
         private int timesForRetry = 3;
-        private int FreqBand = 0;
+        private int FreqBandMismatch = 0;
         private int jmp = 0;
         /// <summary>
         ///  此处用来解决写频异常，无法再写的问题
@@ -832,7 +832,7 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    setRadioInfo2(bufForReceiveData, appData.dataRadioInfo);
+                                    checkFreqBand(bufForReceiveData, appData.dataRadioInfo);
                                     Composition_Package(checkkey_write);
                                     sp.Write(send_data_package, 0, checkkey_write.Length + 1);
                                 }
@@ -861,11 +861,11 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    setRadioInfo2(bufForReceiveData, appData.dataRadioInfo);
-                                    // For a write, the band byte compared by setRadioInfo2 must
+                                    checkFreqBand(bufForReceiveData, appData.dataRadioInfo);
+                                    // For a write, the band byte compared by checkFreqBand must
                                     // match the data's FrequencyBand. Otherwise the write is
                                     // refused before the password is sent.
-                                    if (FreqBand == 1)
+                                    if (FreqBandMismatch == 1)
                                     {
                                         return RESULT_STATE.ILLEAGE_FREDBAND;
                                     }
@@ -2364,7 +2364,7 @@ namespace CPS_NoneDisplay.Data
         private void explainRadioInfo(byte[] data1, byte[] data2)
         {
             // The serial number is up to 8 bytes from data1 followed by up to 4 from data2, 12 in
-            // all, the same length setRadioInfo1 allocates.
+            // all, the same length setSerialNumber allocates.
             int j;
             string str = "";
 
@@ -3459,7 +3459,7 @@ namespace CPS_NoneDisplay.Data
         /// <param name="data"></param>
         /// <returns></returns>
         #region
-        private byte[] setRadioInfo1(DataRadioInfo data)
+        private byte[] setSerialNumber(DataRadioInfo data)
         {
             // 12 bytes, zero-filled. A longer serial number throws.
             byte[] buf = new byte[12];
@@ -3472,13 +3472,13 @@ namespace CPS_NoneDisplay.Data
         }
         #endregion
         #region
-        private void setRadioInfo2(byte[] buffer, DataRadioInfo data)
+        private void checkFreqBand(byte[] buffer, DataRadioInfo data)
         {
             // Compares byte FreqRangeByteIndex (8) of the given buffer with the selected band. It
-            // only ever sets FreqBand to 1, on a mismatch.
+            // only ever sets FreqBandMismatch to 1, on a mismatch.
             if (buffer[FreqRangeByteIndex] != (byte)data.FrequencyBand)
             {
-                FreqBand = 1;
+                FreqBandMismatch = 1;
             }
 
         }
