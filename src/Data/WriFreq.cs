@@ -2568,12 +2568,12 @@ namespace CPS_NoneDisplay.Data
             // from dat[0]. Bits 6 and 7 of dat[1] both set mark inverted polarity ("I"); otherwise
             // it is normal ("N"). dat[1] 0x80 with dat[0] 0x23 gives "D023N", and 0xC0 with 0x23
             // gives "D023I".
-            bool hexPhase = false;
+            bool invertedPhase = false;
             if (dat[1] != 0xff && dat[0] != 0xff)
             {
                 if ((dat[1] & 0xc0) == 0xc0)
                 {
-                    hexPhase = true;
+                    invertedPhase = true;
                 }
                 string str;
                 ushort dcs = 0;
@@ -2592,7 +2592,7 @@ namespace CPS_NoneDisplay.Data
                 {
                     str = "D" + str;
                 }
-                if (hexPhase)
+                if (invertedPhase)
                 {
                     str += "I";
                 }
