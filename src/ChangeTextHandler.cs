@@ -1,8 +1,7 @@
 namespace CPS_NoneDisplay
 {
     /// <summary>
-    /// Callback taking an int, despite the parameter name str; the value is passed through as
-    /// given.
+    /// Callback taking an int; the value is passed through as given.
     /// </summary>
-    public delegate void ChangeTextHandler(int str);
+    public delegate void ChangeTextHandler(int value);
 }
