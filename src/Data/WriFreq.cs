@@ -1489,8 +1489,7 @@ namespace CPS_NoneDisplay.Data
                             {
                                 if ((eepAddr & 0x0008) == 0x0008)
                                 {
-                                    byte[] subAudio = new byte[2];
-                                    subAudio = caculateSubAudio(appData.dataChannelInfor[numOfChannel].RxCtsDcs);
+                                    byte[] subAudio = caculateSubAudio(appData.dataChannelInfor[numOfChannel].RxCtsDcs);
                                     write_cmd[7] = subAudio[0];
                                     write_cmd[8] = subAudio[1];
                                     subAudio = caculateSubAudio(appData.dataChannelInfor[numOfChannel].TxCtsDcs);
@@ -2877,7 +2876,7 @@ namespace CPS_NoneDisplay.Data
             lstdata.Add((byte)(addr >> 24));
             lstdata.AddRange(data);
             lstdata.AddRange(Enddata);
-            lstdata.Add(ProtocolComputationalCheckCode(lstdata.ToArray(), cmdIdx, lstdata.ToArray().Length));
+            lstdata.Add(ProtocolComputationalCheckCode(lstdata.ToArray(), cmdIdx, lstdata.Count));
             return lstdata.ToArray();
         }
         #endregion
@@ -3064,7 +3063,6 @@ namespace CPS_NoneDisplay.Data
                 // the TX frequency, each in Hz, big-endian. Bytes 8-9 hold the RX tone and bytes
                 // 10-11 the TX tone, flag and high byte first.
                 dataIndex = i * 16;
-                byte[] buf = new byte[2];
                 byte[] buf1 = caculateFreqForTx(data.dataChannelInfor[i].RxFreq);
                 bufdata[dataIndex++] = buf1[0];
                 bufdata[dataIndex++] = buf1[1];
@@ -3075,12 +3073,12 @@ namespace CPS_NoneDisplay.Data
                 bufdata[dataIndex++] = buf1[1];
                 bufdata[dataIndex++] = buf1[2];
                 bufdata[dataIndex++] = buf1[3];
-                buf = caculateSubAudio(appData.dataChannelInfor[i].RxCtsDcs);
-                bufdata[dataIndex++] = (buf[0]);
-                bufdata[dataIndex++] = (buf[1]);
+                byte[] buf = caculateSubAudio(appData.dataChannelInfor[i].RxCtsDcs);
+                bufdata[dataIndex++] = buf[0];
+                bufdata[dataIndex++] = buf[1];
                 buf = caculateSubAudio(appData.dataChannelInfor[i].TxCtsDcs);
-                bufdata[dataIndex++] = (buf[0]);
-                bufdata[dataIndex++] = (buf[1]);
+                bufdata[dataIndex++] = buf[0];
+                bufdata[dataIndex++] = buf[1];
                 // Bit layout of byte 12: power bit 7, bandwidth bit 6, scan-add bit 5 (always 0
                 // here), test code type bits 2-3, detected code bit 1, jump bit 0.
                 // getChannelCFG_Large_HexToStr1 reads the same layout.
